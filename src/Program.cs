@@ -65,22 +65,27 @@ namespace wwp_vista_win7_compatibility_fix_v1_4
             Console.WriteLine("Starting Worms World Party...");
             System.Diagnostics.Process wwp_game = new System.Diagnostics.Process();
             wwp_game.StartInfo = new System.Diagnostics.ProcessStartInfo("wwp_game.exe");
-            wwp_game.Start();
-            // Blocks until the game ends, so the shell is resumed only afterwards.
-            wwp_game.WaitForExit();
-            Console.WriteLine();
-
-            Console.WriteLine("Restoring Windows Explorer...");
-            Console.WriteLine();
-            System.Diagnostics.Process pssuspend_explorerrestore = new System.Diagnostics.Process();
-            pssuspend_explorerrestore.StartInfo = new System.Diagnostics.ProcessStartInfo("pssuspend.exe");
-            pssuspend_explorerrestore.StartInfo.Arguments = "/accepteula /r explorer.exe";
-            pssuspend_explorerrestore.StartInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
-            pssuspend_explorerrestore.StartInfo.CreateNoWindow = true;
-            pssuspend_explorerrestore.Start();
-            pssuspend_explorerrestore.WaitForExit();
-            // Deleted only after the resume run has exited, while the copy is no longer in use.
-            System.IO.File.Delete("pssuspend.exe");
+            try
+            {
+                wwp_game.Start();
+                // Blocks until the game ends, so the shell is resumed only afterwards.
+                wwp_game.WaitForExit();
+                Console.WriteLine();
+            }
+            finally
+            {
+                Console.WriteLine("Restoring Windows Explorer...");
+                Console.WriteLine();
+                System.Diagnostics.Process pssuspend_explorerrestore = new System.Diagnostics.Process();
+                pssuspend_explorerrestore.StartInfo = new System.Diagnostics.ProcessStartInfo("pssuspend.exe");
+                pssuspend_explorerrestore.StartInfo.Arguments = "/accepteula /r explorer.exe";
+                pssuspend_explorerrestore.StartInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
+                pssuspend_explorerrestore.StartInfo.CreateNoWindow = true;
+                pssuspend_explorerrestore.Start();
+                pssuspend_explorerrestore.WaitForExit();
+                // Deleted only after the resume run has exited, while the copy is no longer in use.
+                System.IO.File.Delete("pssuspend.exe");
+            }
             Console.WriteLine();
             Console.WriteLine();
             Console.WriteLine("Procedure completed! Exit...");

@@ -32,17 +32,21 @@ namespace wwp_vista_win7_compatibility_fix_v1_4.Tests
             return (launcher.ExitCode, output);
         }
 
-        [Fact]
-        public void SuspendsTheShellWhileTheGameRunsThenResumesIt()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void SuspendsTheShellWhileTheGameRunsThenResumesIt(bool gameStarts)
         {
             string dir = GameFolder();
+            if (!gameStarts)
+                File.SetUnixFileMode(Path.Combine(dir, "wwp_game.exe"), UnixFileMode.UserRead);
             using Process shell = Process.Start(Path.Combine(dir, "explorer.exe"));
             try
             {
                 var (code, output) = Launch(dir);
-                Assert.Equal(0, code);
-                Assert.Contains("explorer.exe state: T", output);
-                Assert.Contains("Procedure completed!", output);
+                Assert.Equal(gameStarts, code == 0);
+                Assert.Equal(gameStarts, output.Contains("explorer.exe state: T"));
+                Assert.Equal(gameStarts, output.Contains("Procedure completed!"));
                 Assert.NotEqual("T", File.ReadAllText($"/proc/{shell.Id}/stat").Split(' ')[2]);
                 Assert.False(File.Exists(Path.Combine(dir, "pssuspend.exe")));
             }
